@@ -81,14 +81,19 @@ namespace Tests
 			AssertAnswered(output, "");
 		}
 
-		[Fact]
-		public void TemplateThatDoesNotCompileFailsTheRun()
+		//a template that does not compile, lacks the class or lacks a method fails the run with its cause
+		[Theory]
+		[InlineData("namespace", "not C#", "Failed to compile assembly from source!")]
+		[InlineData("class %SubassemblyClassName_Proxy%", "class Other", "Failed to load the proxy assembly")]
+		[InlineData("void Draw()", "void Drawn()", "MissingMethodException")]
+		public void BadTemplateFailsTheRunWithItsCause(string text, string replacement, string cause)
 		{
 			string dir = Prepare();
-			File.WriteAllText(Path.Combine(dir, "ProxyDllTemplate.tpl"), "not C#");
+			string template = Path.Combine(dir, "ProxyDllTemplate.tpl");
+			File.WriteAllText(template, File.ReadAllText(template).Replace(text, replacement));
 			(int code, string output) = Run(dir);
 			Assert.NotEqual(0, code);
-			Assert.Contains("Failed to compile assembly from source!", output);
+			Assert.Contains(cause, output);
 		}
 	}
 }

@@ -89,10 +89,15 @@ var dllReferenced3 = "System.dll";
 				_GetLogicalNamesMethod = dummyType.GetMethod("GetLogicalNames");
 				_GetInputParametersMethod = dummyType.GetMethod("GetInputParameters");
 				_GetOutputParametersMethod = dummyType.GetMethod("GetOutputParameters");
+				if (_DrawMethod == null || _GetLogicalNamesMethod == null || _GetInputParametersMethod == null || _GetOutputParametersMethod == null)
+				{
+					throw new System.MissingMethodException(dummyType.FullName, "Draw, GetLogicalNames, GetInputParameters or GetOutputParameters");
+				}
                 _subassemblyProxy = Activator.CreateInstance(dummyType);
 			}
-			catch (System.Exception)
+			catch (System.Exception e)
 			{
+				throw new System.ApplicationException("Failed to load the proxy assembly " + dllFile, e);
 			}
 		}
 
