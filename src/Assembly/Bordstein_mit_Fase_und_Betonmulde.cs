@@ -55,17 +55,11 @@ namespace Subassembly
 				string proxyDllContents = tpl.Replace("%SubassemblyClassName_Proxy%", "Bordstein_mit_Fase_und_Betonmulde");
 				proxyDllContents = proxyDllContents.Replace("%XamlFileName_Proxy%", "9c500fc6fe3e4dd282922f0476169544");
 				proxyDllContents = proxyDllContents.Replace("%Version_Proxy%", "10.5.604.0");
-                var dllReferenced1 = "System.Windows.Forms.dll";
-                
-var dllReferenced2 = "Microsoft.CSharp.dll";
-                
-var dllReferenced3 = "System.dll";
-                
                 string[] dllReferenced =
                 {
-                    dllReferenced1
-                    ,dllReferenced2
-                    ,dllReferenced3
+                    "System.Windows.Forms.dll"
+                    ,"Microsoft.CSharp.dll"
+                    ,"System.dll"
                 };
             
                 if (File.Exists(proxyDLLPath))
